@@ -14,9 +14,8 @@ public class CameraScript : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        // This only drives the underwater shader's time, and it throws if the underwater material
-        // is unassigned.
-        if (IsCameraUnderwater) material.SetFloat("_TimeFloat", Time.time);
+        // This only drives the underwater shader's time, when there is an underwater material.
+        if (IsCameraUnderwater && material != null) material.SetFloat("_TimeFloat", Time.time);
     }
 
     /// <summary>
