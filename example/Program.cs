@@ -27,7 +27,7 @@ public class Game
     {
         Engine.LoadScene();
         var game = new Game { World = Make("AllThatsNotTheSub", null) };
-        var terrain = Make("Terrain", game.World);
+        var terrain = Make("Terrain", game.World, -100);
         terrain.AddComponent<Terrain>().terrainData = new TerrainData { size = new Vector3(10000, 10000, 10000) };
         var sub = Make("Submarine", null, -10);
         sub.tag = "Submarine";
