@@ -22,9 +22,8 @@ public class HologramTerrainScript : MonoBehaviour
     void Start()
     {
         TheHologramTerrain = Instantiate(TheMainTerrain, transform);
-        TerrainData TheTerrainData = new TerrainData();
         // This is a copy of the terrain data, so resizing it leaves the main terrain unchanged.
-        TheTerrainData = Instantiate(TheMainTerrain.GetComponent<Terrain>().terrainData);
+        TerrainData TheTerrainData = Instantiate(TheMainTerrain.GetComponent<Terrain>().terrainData);
         // The hologram terrain is 3 units on each side, whatever the size of the original.
         TheTerrainData.size = new Vector3(3, 3, 3);
         TheHologramTerrain.GetComponent<Terrain>().terrainData = TheTerrainData;
