@@ -195,7 +195,7 @@ public class SubmarineScript : NetworkBehaviour
         // Pressure rises about 10 kPa per unit of depth. A depth of 10 gives 201.3 kPa, about 1.99
         // atm.
         SubmarinePressureKpa = StartingAtmosphericPressureKpa + Depth * 9.999997f;
-        SubmarinePressureAtm = SubmarinePressureKpa / 101.325f;
+        SubmarinePressureAtm = SubmarinePressureKpa / StartingAtmosphericPressureKpa;
 
         // G toggles steering on this machine only, and this flag is not synced.
         if (Input.GetKeyDown(KeyCode.G))
