@@ -35,11 +35,11 @@ public class HologramTerrainScript : MonoBehaviour
     {
         // World units are divided by this to get map units. For example, 10000 world units give 3
         // map units.
-        float IncreaseDecreaseFactor = 3333.3333f;
-        Vector3 SubmarinePositionVector = TheSubmarine.transform.position / IncreaseDecreaseFactor;
+        float WorldUnitsPerMapUnit = 3333.3333f;
+        Vector3 SubmarinePositionVector = TheSubmarine.transform.position / WorldUnitsPerMapUnit;
         // The world is moved around the sub, so its offset is negated and added to the sub's own
         // position to give the sub's place on the map.
-        Vector3 AllThatsNotTheSubPosVector = -AllThatsNotTheSub.transform.position / IncreaseDecreaseFactor;
+        Vector3 AllThatsNotTheSubPosVector = -AllThatsNotTheSub.transform.position / WorldUnitsPerMapUnit;
         SubmarinePositionRelativeToMap = (AllThatsNotTheSubPosVector) + (SubmarinePositionVector);
         TheSubmarinePositionHologram.transform.localPosition = SubmarinePositionRelativeToMap;
     }
